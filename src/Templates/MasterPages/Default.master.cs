@@ -57,15 +57,14 @@ namespace EPiServer.Municipality.Templates.MasterPages
     public string CssClass { get; set; }
 
     /// <summary>
-    /// The query prefix is HTML-encoded for output in markup. The page address is URL-encoded so it
-    /// can be passed as the u parameter. The trailing slash is trimmed so it does not double with
-    /// the page URL.
+    /// The query prefix is HTML-encoded for output in markup. The page's absolute address is
+    /// URL-encoded so it can be passed as the u parameter.
     /// </summary>
     protected string TranslateLink
     {
       get
       {
-        return Server.HtmlEncode("http://translate.google.com/translate?hl=en&sl=sv&u=")+ Server.UrlEncode(Settings.Instance.SiteUrl.ToString().TrimEnd(new[] {'/'}) + CurrentPage.GetExternalUrl());
+        return Server.HtmlEncode("http://translate.google.com/translate?hl=en&sl=sv&u=")+ Server.UrlEncode(CurrentPage.GetExternalUrl());
       }
     }
 

@@ -39,7 +39,7 @@ namespace EPiServer.Municipality.Templates.Pages
         protected void Page_Load(object sender, EventArgs e)
         {
 
-            ((Default)this.Page.Master).CssClass = "news";
+            ((MasterPages.Default)this.Page.Master).CssClass = "news";
 
             NewsPagePagedList.PageSize = CurrentPage["NewsCount"] is int
                                              ? (int)CurrentPage["NewsCount"]

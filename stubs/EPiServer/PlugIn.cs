@@ -1,0 +1,37 @@
+// Stand-in for the CMS's plug-in attributes and plug-in settings.
+using System;
+using System.ComponentModel;
+using System.Configuration;
+using System.Reflection;
+
+namespace EPiServer.PlugIn
+{
+    /// <summary>Marks a class whose static Execute method the scheduler runs.</summary>
+    [AttributeUsage(AttributeTargets.Class)]
+    public class ScheduledPlugInAttribute : Attribute
+    {
+        public string DisplayName { get; set; }
+        public string LanguagePath { get; set; }
+    }
+
+    /// <summary>Marks a property type that page types may use.</summary>
+    [AttributeUsage(AttributeTargets.Class)]
+    public class PageDefinitionTypePlugInAttribute : Attribute
+    {
+        public string DisplayName { get; set; }
+    }
+
+    public static class PlugInSettings
+    {
+        /// <summary>Sets each writable property of the settings object from the appSettings value of the same name.</summary>
+        public static void AutoPopulate(object settings)
+        {
+            foreach (PropertyInfo property in settings.GetType().GetProperties())
+            {
+                string value = ConfigurationManager.AppSettings[property.Name];
+                if (value != null && property.CanWrite)
+                    property.SetValue(settings, TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString(value), null);
+            }
+        }
+    }
+}

@@ -17,7 +17,7 @@
 <head><title><%= CurrentPage.PageName %></title></head>
 <body>
 <form id="ExampleForm" runat="server">
-  <Municipality:IndexList ID="Index" runat="server">
+  <Municipality:IndexList ID="Index" runat="server" EnableViewState="false">
     <PrefixTemplate><h2><%# Container.CurrentPage.PageName.Substring(0, 1).ToUpper() %></h2><ul></PrefixTemplate>
     <ItemTemplate><li><a href="<%# Container.CurrentPage.LinkURL %>"><%# Container.CurrentPage.PageName %></a></li></ItemTemplate>
     <ExternalLinkItemTemplate><li class="external"><a href="<%# Container.CurrentPage.LinkURL %>"><%# Container.CurrentPage.PageName %></a></li></ExternalLinkItemTemplate>

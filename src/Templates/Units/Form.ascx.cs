@@ -269,7 +269,7 @@ namespace EPiServer.Municipality.Templates.Units
 
                 foreach (XFormControlBase formControl in formControls)
                 {
-                    if (!((formControl.Required && formControl.Value == String.Empty) || formControl.IsValidInput()))
+                    if ((formControl.Required && formControl.Value == String.Empty) || !formControl.IsValidInput())
                     {
                         if (formControl is Input || formControl is TextArea || formControl is SelectControl)
                         {

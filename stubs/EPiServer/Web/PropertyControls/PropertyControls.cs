@@ -27,6 +27,9 @@ namespace EPiServer.Web.PropertyControls
 
         public virtual void CreateEditControls() { }
 
+        /// <summary>Makes the edit controls now, so that the edit page has them before posted values load.</summary>
+        internal void EnsureEditControls() { EnsureChildControls(); }
+
         public virtual void CreateDefaultControls()
         {
             Controls.Add(new Literal { Text = ToWebString() });

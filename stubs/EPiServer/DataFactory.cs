@@ -61,19 +61,23 @@ namespace EPiServer
 
         /// <summary>
         /// The pages below pageLink in the given language that meet every required criterion and, where
-        /// there are optional ones, at least one of them.
+        /// there are optional ones, at least one of them; pages missing in that language are searched through.
         /// </summary>
         public PageDataCollection FindPagesWithCriteria(PageReference pageLink, PropertyCriteriaCollection criterias, string languageBranch, LanguageSelector selector)
         {
             PageDataCollection found = new PageDataCollection();
-            LanguageSelector language = new LanguageSelector(languageBranch);
-            foreach (PageData page in GetChildren(pageLink, language))
+            foreach (XElement child in ContentStore.Section("pages", "page").Where(p => (int?)p.Attribute("parent") == pageLink.ID))
             {
-                bool required = criterias.Where(c => c.Required).All(c => c.IsMatch(page));
-                bool optional = !criterias.Any(c => !c.Required) || criterias.Where(c => !c.Required).Any(c => c.IsMatch(page));
-                if (required && optional)
-                    found.Add(page);
-                found.Add(FindPagesWithCriteria(page.PageLink, criterias, languageBranch, selector));
+                XElement version = FindVersion(child, languageBranch);
+                if (version != null)
+                {
+                    PageData page = ContentStore.CreatePageData(child, version);
+                    bool required = criterias.Where(c => c.Required).All(c => c.IsMatch(page));
+                    bool optional = !criterias.Any(c => !c.Required) || criterias.Where(c => !c.Required).Any(c => c.IsMatch(page));
+                    if (required && optional)
+                        found.Add(page);
+                }
+                found.Add(FindPagesWithCriteria(new PageReference((int)child.Attribute("id")), criterias, languageBranch, selector));
             }
             return found;
         }

@@ -1,3 +1,6 @@
+using System.Configuration;
+using System.IO;
+using System.Net.Configuration;
 using System.Net.Mail;
 using System.Text;
 using System.Web;
@@ -23,7 +26,7 @@ namespace EPiServer.Municipality.Web.Mail
             body.Append("<p>").Append(HttpUtility.HtmlEncode(creator)).Append("<br />");
             body.Append(HttpUtility.HtmlEncode(email)).Append("</p>");
             body.Append("<p>").Append(HttpUtility.HtmlEncode(comment).Replace("\n", "<br />")).Append("</p>");
-            body.Append("<p><a href=\"").Append(GeneratePageUrl(page)).Append("\">").Append(HttpUtility.HtmlEncode(page.PageName)).Append("</a></p>");
+            body.Append("<p><a href=\"").Append(HttpUtility.HtmlAttributeEncode(GeneratePageUrl(page))).Append("\">").Append(HttpUtility.HtmlEncode(page.PageName)).Append("</a></p>");
 
             try
             {
@@ -46,8 +49,24 @@ namespace EPiServer.Municipality.Web.Mail
                 message.IsBodyHtml = true;
                 message.BodyEncoding = Encoding.UTF8;
                 message.SubjectEncoding = Encoding.UTF8;
-                new SmtpClient().Send(message);
+                CreateClient().Send(message);
             }
+        }
+
+        /// <summary>
+        /// A client with the configured delivery: Mono's SmtpClient reads only the network settings
+        /// itself, so a pickup folder is applied here, a relative one below the application root.
+        /// </summary>
+        private static SmtpClient CreateClient()
+        {
+            SmtpClient client = new SmtpClient();
+            SmtpSection smtp = ConfigurationManager.GetSection("system.net/mailSettings/smtp") as SmtpSection;
+            if (smtp != null && smtp.DeliveryMethod == SmtpDeliveryMethod.SpecifiedPickupDirectory)
+            {
+                client.DeliveryMethod = SmtpDeliveryMethod.SpecifiedPickupDirectory;
+                client.PickupDirectoryLocation = Path.Combine(HttpRuntime.AppDomainAppPath, smtp.SpecifiedPickupDirectory.PickupDirectoryLocation);
+            }
+            return client;
         }
 
         /// <summary>

@@ -25,7 +25,8 @@ SITE_URL="http://127.0.0.1:$port/" SITE_ROOT="$root/src" \
   mono "$runner" "$root/tests/bin/Debug/net48/EPiServer.Municipality.Tests.dll" -noshadow -parallel none | tee "$root/.test-results.log"
 status=${PIPESTATUS[0]}
 set -e
-summary=$(grep -oE 'Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+, Skipped: [0-9]+' "$root/.test-results.log" | tail -n 1)
-read -r total errors failed skipped < <(echo "$summary" | grep -oE '[0-9]+' | tr '\n' ' ')
-echo "$((total - errors - failed - skipped)) passed, $((failed + errors)) failed, $skipped skipped"
+counts=($(grep -oE 'Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+, Skipped: [0-9]+' "$root/.test-results.log" | tail -n 1 | grep -oE '[0-9]+' || true))
+if [ ${#counts[@]} -eq 4 ]; then
+  echo "$((counts[0] - counts[1] - counts[2] - counts[3])) passed, $((counts[1] + counts[2])) failed, ${counts[3]} skipped"
+fi
 exit $status

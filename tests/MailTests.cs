@@ -60,7 +60,7 @@ namespace EPiServer.Municipality.Tests
             Assert.Contains("From: system@exempelkommun.se", mail);
             Assert.Contains("To: webmaster@exempelkommun.se", mail);
             Assert.Contains("Test Testsson<br />test@example.com", mail);
-            Assert.Contains("<a href=\"" + Site.Url + "Templates/Pages/Page.aspx?id=2&epslanguage=sv\">Om kommunen</a>", mail);
+            Assert.Contains("<a href=\"" + Site.Url + "Templates/Pages/Page.aspx?id=2&amp;epslanguage=sv\">Om kommunen</a>", mail);
         }
 
         [Fact]

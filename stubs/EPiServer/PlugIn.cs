@@ -1,7 +1,9 @@
 // Stand-in for the CMS's plug-in attributes and plug-in settings.
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Configuration;
+using System.Linq;
 using System.Reflection;
 
 namespace EPiServer.PlugIn
@@ -32,6 +34,19 @@ namespace EPiServer.PlugIn
                 if (value != null && property.CanWrite)
                     property.SetValue(settings, TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString(value), null);
             }
+        }
+    }
+
+    /// <summary>Finds the plug-in classes of the loaded assemblies.</summary>
+    internal static class PlugInTypes
+    {
+        public static IEnumerable<Type> Find(Type attributeType)
+        {
+            return AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a =>
+            {
+                try { return a.GetTypes(); }
+                catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); }
+            }).Where(t => t.IsClass && t.IsDefined(attributeType, false));
         }
     }
 }

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using System.Web;
 using System.Web.Hosting;
 using System.Xml.Linq;
@@ -18,6 +17,7 @@ namespace EPiServer.Core
     {
         private static XDocument _document;
         public static readonly object SyncRoot = new object();
+        private static readonly Dictionary<string, Type> PropertyTypes = new Dictionary<string, Type>();
 
         public static string FilePath { get { return HostingEnvironment.MapPath("~/App_Data/Content.xml"); } }
 
@@ -113,17 +113,19 @@ namespace EPiServer.Core
                 case "LinkCollection": return new PropertyLinkCollection();
                 case "XhtmlString": return new PropertyXhtmlString();
             }
-            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            Type plugIn;
+            lock (PropertyTypes)
             {
-                if (assembly.IsDynamic) continue;
-                Type[] types;
-                try { types = assembly.GetTypes(); }
-                catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
-                foreach (Type type in types)
-                    if (type.Name == typeName && typeof(PropertyData).IsAssignableFrom(type)
-                        && type.IsDefined(typeof(PageDefinitionTypePlugInAttribute), false))
-                        return (PropertyData)Activator.CreateInstance(type);
+                if (!PropertyTypes.TryGetValue(typeName, out plugIn))
+                {
+                    plugIn = PlugInTypes.Find(typeof(PageDefinitionTypePlugInAttribute))
+                        .FirstOrDefault(t => t.Name == typeName && typeof(PropertyData).IsAssignableFrom(t));
+                    if (plugIn != null)
+                        PropertyTypes[typeName] = plugIn;
+                }
             }
+            if (plugIn != null)
+                return (PropertyData)Activator.CreateInstance(plugIn);
             throw new ArgumentException("Unknown property type " + typeName);
         }
 
@@ -144,9 +146,10 @@ namespace EPiServer.Core
                 version.SetAttributeValue("changed", now);
                 version.SetAttributeValue("saved", now);
                 version.Elements("property").Remove();
+                HashSet<string> defined = new HashSet<string>(PageType.Load(page.PageTypeID).Definitions.Select(d => (string)d.Attribute("name")));
                 foreach (PropertyData property in page.Property)
                 {
-                    if (property.IsNull || !PageType.Load(page.PageTypeID).Definitions.Any(d => (string)d.Attribute("name") == property.Name)) continue;
+                    if (property.IsNull || !defined.Contains(property.Name)) continue;
                     XElement element = new XElement("property", new XAttribute("name", property.Name));
                     if (property is PropertyLinkCollection || property is PropertyXhtmlString)
                         element.Add(XElement.Parse("<v>" + property.ToRawString() + "</v>").Nodes());

@@ -18,11 +18,9 @@ namespace EPiServer.UI
         protected override void OnInit(EventArgs e)
         {
             base.OnInit(e);
-            Controls.Add(new LiteralControl("<!DOCTYPE html>\n<html>\n<head><title>Scheduled jobs</title></head>\n<body>\n<h1>Scheduled jobs</h1>\n"));
-            HtmlForm form = new HtmlForm();
-            Controls.Add(form);
+            HtmlForm form = LoginPage.AddForm(this, "Scheduled jobs");
             form.Controls.Add(new LiteralControl("<ul>\n"));
-            foreach (Type type in JobTypes())
+            foreach (Type type in PlugInTypes.Find(typeof(ScheduledPlugInAttribute)).OrderBy(t => t.FullName))
             {
                 ScheduledPlugInAttribute attribute = (ScheduledPlugInAttribute)type.GetCustomAttributes(typeof(ScheduledPlugInAttribute), false)[0];
                 string name = string.IsNullOrEmpty(attribute.LanguagePath) ? type.Name
@@ -34,8 +32,7 @@ namespace EPiServer.UI
                 form.Controls.Add(new LiteralControl("</li>\n"));
             }
             form.Controls.Add(new LiteralControl("</ul>\n"));
-            Controls.Add(_result);
-            Controls.Add(new LiteralControl("</body>\n</html>\n"));
+            form.Controls.Add(_result);
         }
 
         private void Run(object sender, CommandEventArgs e)
@@ -50,16 +47,6 @@ namespace EPiServer.UI
                 answer = "[FAILED] " + ex.InnerException.Message;
             }
             _result.Text = "<pre class=\"result\">" + HttpUtility.HtmlEncode(answer) + "</pre>\n";
-        }
-
-        /// <summary>The classes marked [ScheduledPlugIn] in the loaded assemblies, by name.</summary>
-        private static Type[] JobTypes()
-        {
-            return AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a =>
-            {
-                try { return a.GetTypes(); }
-                catch (ReflectionTypeLoadException ex) { return ex.Types.Where(t => t != null).ToArray(); }
-            }).Where(t => t.IsClass && t.IsDefined(typeof(ScheduledPlugInAttribute), false)).OrderBy(t => t.FullName).ToArray();
         }
     }
 }

@@ -9,8 +9,6 @@ namespace EPiServer.XForms
     /// <summary>One form: its definition markup, the page it is shown on and who posts it.</summary>
     public class XForm
     {
-        private static readonly object SyncRoot = new object();
-
         public Guid Id { get; private set; }
         public Guid PageGuid { get; set; }
         public string PostingUser { get; set; }
@@ -24,11 +22,7 @@ namespace EPiServer.XForms
 
         public static XForm CreateInstance(Guid id)
         {
-            XDocument document;
-            lock (SyncRoot)
-            {
-                document = XDocument.Load(HostingEnvironment.MapPath("~/App_Data/Forms.xml"), LoadOptions.PreserveWhitespace);
-            }
+            XDocument document = XDocument.Load(HostingEnvironment.MapPath("~/App_Data/Forms.xml"), LoadOptions.PreserveWhitespace);
             XElement form = document.Root.Elements("form").FirstOrDefault(f => (Guid?)f.Attribute("id") == id);
             if (form == null)
                 throw new ArgumentException("No form with id " + id + ".", "id");

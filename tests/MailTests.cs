@@ -85,6 +85,11 @@ namespace EPiServer.Municipality.Tests
                 Assert.Contains("name=\"creator\"", answer);
             }
 
+            // A key of the client's own with its Base64 as the checksum is not accepted.
+            Dictionary<string, string> forged = CommentForm(page, "Test", "a@example.com", "Hej", "ABC");
+            forged["checksum"] = Convert.ToBase64String(Encoding.ASCII.GetBytes("ABC"));
+            Assert.Contains("<li>Koden stämmer inte. Försök igen.</li>", Site.Body(site.Send(CommentPage, forged)));
+
             HttpResponseMessage cancel = site.Send(CommentPage, new Dictionary<string, string> { { "cancel", "Avbryt" } });
             Assert.Equal(HttpStatusCode.Found, cancel.StatusCode);
             Assert.EndsWith("Templates/Pages/Page.aspx?id=2&epslanguage=sv", cancel.Headers.Location.ToString());

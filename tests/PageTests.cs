@@ -95,6 +95,8 @@ namespace EPiServer.Municipality.Tests
             Assert.Equal(new[] { "3", "4", "5", "6", "7", "8", "9" }, Window(last));
             Assert.Equal(1, Regex.Matches(last, "class=\"break\"").Count);
             Assert.Contains("<span class=\"atend\">", last);
+            // The last news has no teaser image, so it gets no image tag.
+            Assert.Equal(2, Regex.Matches(last, "<img ").Count);
         }
 
         private static string[] Window(string page)
@@ -176,6 +178,12 @@ namespace EPiServer.Municipality.Tests
             Assert.Equal(new[] { "A", "B", "K", "S", "Å" }, Regex.Matches(page, "<h2>(.)</h2>").Cast<Match>().Select(m => m.Groups[1].Value).ToArray());
             Assert.Contains("<h2>S</h2><ul><li><a href=\"/Templates/Pages/Page.aspx?id=44&amp;epslanguage=sv\">Skola</a></li><li><a href=\"/Templates/Pages/Page.aspx?id=41&amp;epslanguage=sv\">Sopor</a></li></ul>", page);
             Assert.Contains("<li class=\"external\"><a href=\"http://www.example.com/trafik\">Kollektivtrafik</a></li></ul>", page);
+
+            // With the item template alone every entry takes it, inside one header and footer.
+            string plain = Between(page, "<ul class=\"plain\">", "</ul>");
+            Assert.Equal(1, Regex.Matches(page, "<ul class=\"plain\">").Count);
+            Assert.Equal(Regex.Matches(Between(page, "<h2>", "<ul class=\"plain\">"), "<li").Count, Regex.Matches(plain, "<li>").Count);
+            Assert.Contains("<li>Kollektivtrafik</li>", plain);
 
             string chosen = _site.PostBack("Examples/Controls.aspx?id=40", page, new Dictionary<string, string> { { "PageTypes$ctl00", "5" }, { "Show", "OK" } });
             Assert.Contains("<p class=\"chosen\">Vald: 5</p>", chosen);

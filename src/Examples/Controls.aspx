@@ -5,6 +5,8 @@
     {
         Index.DataSource = EPiServer.DataFactory.Instance.GetChildren(CurrentPageLink);
         Index.DataBind();
+        PlainIndex.DataSource = Index.DataSource;
+        PlainIndex.DataBind();
     }
 
     protected void Show_Click(object sender, EventArgs e)
@@ -22,6 +24,11 @@
     <ItemTemplate><li><a href="<%# Container.CurrentPage.LinkURL %>"><%# Container.CurrentPage.PageName %></a></li></ItemTemplate>
     <ExternalLinkItemTemplate><li class="external"><a href="<%# Container.CurrentPage.LinkURL %>"><%# Container.CurrentPage.PageName %></a></li></ExternalLinkItemTemplate>
     <LastInGroupItemTemplate></ul></LastInGroupItemTemplate>
+  </Municipality:IndexList>
+  <Municipality:IndexList ID="PlainIndex" runat="server" EnableViewState="false">
+    <HeaderTemplate><ul class="plain"></HeaderTemplate>
+    <ItemTemplate><li><%# Container.CurrentPage.PageName %></li></ItemTemplate>
+    <FooterTemplate></ul></FooterTemplate>
   </Municipality:IndexList>
   <p>
     <label><%= Translate("/municipality/examples/choosepagetype") %></label>

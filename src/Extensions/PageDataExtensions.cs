@@ -61,7 +61,7 @@ namespace EPiServer.Municipality.Extensions
             var defaultValueObj = new T();
             defaultValueObj.ParseToSelf(defaultValue);
 
-            var result = PropertyValueWithDefault<T>(page, propertyName, defaultValueObj);
+            var result = page.IsValue(propertyName) ? (T)page.Property[propertyName] : defaultValueObj;
 
             return result;
         }

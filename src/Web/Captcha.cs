@@ -58,6 +58,7 @@ namespace EPiServer.Municipality.Web
             data = new byte[maxSize];
             //fill with non-zero sequence of bytes starting from 1
             crypto.GetNonZeroBytes(data);
+            crypto.Dispose();
             // The length is exactly maxSize; a maxSize of 0 gives an empty string, and a negative
             // maxSize throws when the array is allocated.
             StringBuilder result = new StringBuilder(maxSize);
@@ -66,8 +67,8 @@ namespace EPiServer.Municipality.Web
             //our chars string
             foreach (byte b in data)
             {
-                //b % (chars.Length-1) maps b to an index into chars
-                result.Append(chars[b % (chars.Length - 1)]);
+                //b % chars.Length maps b to an index into chars
+                result.Append(chars[b % chars.Length]);
             }
 
             //return the random string

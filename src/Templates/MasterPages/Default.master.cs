@@ -85,8 +85,7 @@ namespace EPiServer.Municipality.Templates.MasterPages
           if (page.LanguageID != CurrentPage.LanguageID && LanguageBranch.Load(page.LanguageID).Enabled)
           {
             string li_RefineLink = UriSupport.AddLanguageSelection(page.LinkURL, page.LanguageID);
-            // The language's native name is passed through Translate before it is shown.
-            string li_DisplayName = Translate(new CultureInfo(page.LanguageID).NativeName);
+            string li_DisplayName = new CultureInfo(page.LanguageID).NativeName;
             return string.Format("<li><a href=\"{0}\">{1} {2}</a></li>", li_RefineLink, Translate("/municipality/masterpage/langlinkprefix"), li_DisplayName);
           }
         }

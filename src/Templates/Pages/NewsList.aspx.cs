@@ -33,7 +33,7 @@ namespace EPiServer.Municipality.Templates.Pages
 
         protected string GetTeaserImage(PageData pageData)
         {
-            return pageData.Property["TeaserImage"] == null ? string.Empty : string.Format("<img src=\"{0}\" alt=\"\" />", pageData["TeaserImage"]);
+            return pageData["TeaserImage"] == null ? string.Empty : string.Format("<img src=\"{0}\" alt=\"\" />", pageData["TeaserImage"]);
         }
 
         protected void Page_Load(object sender, EventArgs e)

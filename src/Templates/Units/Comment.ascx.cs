@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
+using System.Web.Security;
 using System.Web.UI.WebControls;
 using EPiServer.Municipality.Configuration;
 using EPiServer.Municipality.Web;
@@ -27,11 +29,14 @@ namespace EPiServer.Municipality.Templates.Units
         }
 
 
+        /// <summary>
+        /// The key protected with the machine key, so a client cannot make a checksum for a key of its own.
+        /// </summary>
         protected string CheckSum
         {
             get
             {
-                return UniqueKey.ToBase64String();
+                return Convert.ToBase64String(MachineKey.Protect(Encoding.ASCII.GetBytes(UniqueKey), "captcha"));
             }
         }
 
@@ -110,7 +115,16 @@ namespace EPiServer.Municipality.Templates.Units
         {
             List<string> errorList = new List<string>();
 
-            string cs = Request["checksum"].FromBase64String();
+            string cs = null;
+            byte[] checksum = Convert.FromBase64String(Request["checksum"]);
+            try
+            {
+                cs = Encoding.ASCII.GetString(MachineKey.Unprotect(checksum, "captcha"));
+            }
+            catch (Exception)
+            {
+                // A checksum that this site did not protect matches no key.
+            }
             string key = Request["uniquekey"];
             if (!String.Equals(cs, key, StringComparison.InvariantCultureIgnoreCase))
             {

@@ -42,11 +42,11 @@ namespace EPiServer.Core
             return TranslateFallback(key, fallback, CurrentLanguage);
         }
 
-        /// <summary>A key is a path starting with a slash; any other text is given back as it is.</summary>
+        /// <summary>A key is a path starting with a slash; any other text is no key, so it gets the fallback.</summary>
         public string TranslateFallback(string key, string fallback, string language)
         {
             if (!key.StartsWith("/"))
-                return key;
+                return fallback;
             List<XmlElement> roots;
             if (Languages.TryGetValue(language, out roots))
             {

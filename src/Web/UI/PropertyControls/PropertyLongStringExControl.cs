@@ -111,7 +111,7 @@ namespace EPiServer.Municipality.Web.UI.PropertyControls
       {
         // An existing class="a" becomes class="a editorial-list", unless editorial-list is already
         // present.
-        if ( !(" " + m.Groups[2].Value + " " ).Contains( "editorial-list" ) )
+        if ( !(" " + m.Groups[2].Value + " " ).Contains( " editorial-list " ) )
         {
           return regex.Replace( m.Groups[0].Value, "class=\"$1 editorial-list\"");
         }

@@ -67,7 +67,7 @@ namespace EPiServer.Municipality.Web.UI.WebControls
           var startPageData = new PageTemplateContainer(GetPage(PageReference.StartPage), 0, true);
           CreateTemplateControl(parentItem.Page, ItemHeaderTemplate, level, parentItem.HasChildren);
 
-          if (CurrentPage.PageLink.CompareToIgnoreWorkID(PageReference.StartPage))
+          if (CurrentPage != null && CurrentPage.PageLink.CompareToIgnoreWorkID(PageReference.StartPage))
             startPageData.InstantiateWithFallback(new ITemplate[]
                                                     {
                                                       SelectedTopTemplate

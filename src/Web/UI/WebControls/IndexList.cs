@@ -84,6 +84,8 @@ namespace EPiServer.Municipality.Web.UI.WebControls
                         foreach (string synonym in synonyms)
                         {
                             string name = synonym;
+                            if (name.Trim().Length == 0)
+                                continue;
                             if (name[0] == ' ')
                                 name = name.Remove(0, 1);
 
@@ -109,15 +111,16 @@ namespace EPiServer.Municipality.Web.UI.WebControls
                 #endregion
 
                 #region Add
+                if (_headerTemplate != null)
+                {
+                    Control header = new PageTemplateContainer(null);
+                    _headerTemplate.InstantiateIn(header);
+                    header.DataBind();
+                    Controls.Add(header);
+                }
                 for (int i = 0; i < list.Count; i++)
                 {
                     Control page = new PageTemplateContainer(list[i]);
-                    if (_headerTemplate != null)
-                    {
-                        _headerTemplate.InstantiateIn(page);
-                        page.DataBind();
-                        Controls.Add(page);
-                    }
                     if (_prefixTemplate != null)
                     {
                         if (i == 0 || list[i].PageName.Substring(0, 1).ToLower() != list[i - 1].PageName.Substring(0, 1).ToLower())
@@ -127,20 +130,17 @@ namespace EPiServer.Municipality.Web.UI.WebControls
                             Controls.Add(page);
                         }
                     }
-                    if (_externalLinkItemTemplate != null)
+                    if (_externalLinkItemTemplate != null && list[i].LinkType == PageShortcutType.External)
                     {
-                        if (list[i].LinkType == PageShortcutType.External)
-                        {
-                            _externalLinkItemTemplate.InstantiateIn(page);
-                            page.DataBind();
-                            Controls.Add(page);
-                        }
-                        else
-                        {
-                            _itemTemplate.InstantiateIn(page);
-                            page.DataBind();
-                            Controls.Add(page);
-                        }
+                        _externalLinkItemTemplate.InstantiateIn(page);
+                        page.DataBind();
+                        Controls.Add(page);
+                    }
+                    else if (_itemTemplate != null)
+                    {
+                        _itemTemplate.InstantiateIn(page);
+                        page.DataBind();
+                        Controls.Add(page);
                     }
                     if (_lastInGroupItemTemplate != null)
                     {
@@ -151,12 +151,13 @@ namespace EPiServer.Municipality.Web.UI.WebControls
                             Controls.Add(page);
                         }
                     }
-                    if (_footerTemplate != null)
-                    {
-                        _footerTemplate.InstantiateIn(page);
-                        page.DataBind();
-                        Controls.Add(page);
-                    }
+                }
+                if (_footerTemplate != null)
+                {
+                    Control footer = new PageTemplateContainer(null);
+                    _footerTemplate.InstantiateIn(footer);
+                    footer.DataBind();
+                    Controls.Add(footer);
                 }
                 #endregion
 

@@ -116,7 +116,7 @@ namespace EPiServer.Municipality.Web.UI.WebControls
             // Clearing first keeps a repeated call from adding the containers twice.
             this.Controls.Clear();
 
-            PropertyLinkCollection bufferProperty = CurrentPage.Property[PropertyName] as PropertyLinkCollection;
+            PropertyLinkCollection bufferProperty = CurrentPage == null ? null : CurrentPage.Property[PropertyName] as PropertyLinkCollection;
             LinkItemCollection items = null;
             LinkTemplateContainer container;
             int i;
@@ -172,7 +172,7 @@ namespace EPiServer.Municipality.Web.UI.WebControls
                     this.Controls.Add(container);
                 }
 
-                else
+                else if (ItemTemplate != null)
                 {
                     ItemTemplate.InstantiateIn(container);
                     this.Controls.Add(container);

@@ -88,7 +88,7 @@ namespace EPiServer.Municipality.Web.UI.WebControls
                     _pagedSource = new PagedDataSource
                                        {
                                            DataSource = GetPages(),
-                                           AllowPaging = true,
+                                           AllowPaging = _allowPaging,
                                            PageSize = _pageSize
                                        };
                 }
@@ -102,7 +102,9 @@ namespace EPiServer.Municipality.Web.UI.WebControls
             {
                 if (HttpContext.Current.Request.QueryString["page"] != null)
                 {
-                    int temp = Convert.ToInt32(HttpContext.Current.Request.QueryString["page"]) - 1;
+                    int temp;
+                    int.TryParse(HttpContext.Current.Request.QueryString["page"], out temp);
+                    temp = temp - 1;
 
                     if (temp < 0)
                         temp = 0;

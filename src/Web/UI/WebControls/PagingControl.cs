@@ -39,9 +39,10 @@ namespace EPiServer.Municipality.Web.UI.WebControls
                 if (HttpContext.Current.Request.QueryString["page"] != null)
                 {
                     // The URL value is 1-based; "3" becomes index 2. Out-of-range values are
-                    // clamped to the first or last page. A non-numeric value makes Convert.ToInt32
-                    // throw.
-                    int page = Convert.ToInt32(HttpContext.Current.Request.QueryString["page"]) - 1;
+                    // clamped to the first or last page, and a non-numeric value gives the first.
+                    int page;
+                    int.TryParse(HttpContext.Current.Request.QueryString["page"], out page);
+                    page = page - 1;
                     if (page < 0) page = 0;
                     if (page >= Source.PageCount) page = Source.PageCount - 1;
                     return page;
@@ -128,9 +129,8 @@ namespace EPiServer.Municipality.Web.UI.WebControls
                         this.Controls.Add(pageLink);
                     }
                 }
-                // Trailing dots appear when pages lie more than three past the current one. Near
-                // the end this is tested against the current page, not the window end.
-                if (CurrentPageIndex + 4 < Source.PageCount)
+                // Trailing dots appear only when the window does not end at the last page.
+                if (pageEnd < Source.PageCount)
                 {
                     HtmlGenericControl breakEndControl = new HtmlGenericControl("span");
                     breakEndControl.InnerText = "...";

@@ -51,7 +51,6 @@ namespace EPiServer.Municipality.Web.Schedulers
                 PageReferenceCollection rootPages = new PageReferenceCollection();
                 if (!string.IsNullOrEmpty(configRootPages))
                 {
-                    rootPages = new PageReferenceCollection();
                     string[] rp = configRootPages.Split(',');
                     if (rp.Length > 0)
                         foreach (string r in rp)
@@ -181,8 +180,7 @@ namespace EPiServer.Municipality.Web.Schedulers
                     ok.IsNull = true;
                     ok.Type = PropertyDataType.Date;
                     ok.Required = true;
-                    PropertyCriteria okOrNull = ok;
-                    oldCriterias.Add(okOrNull);
+                    oldCriterias.Add(ok);
                 }
                 // Each enabled language branch is searched separately, so a page can appear once
                 // per language it exists in.
@@ -207,8 +205,7 @@ namespace EPiServer.Municipality.Web.Schedulers
                 edit2.Condition = EPiServer.Filters.CompareCondition.LessThan;
                 edit2.Type = PropertyDataType.Date;
                 edit2.Required = true;
-                PropertyCriteria edit2t = edit2;
-                reviewedOldCriterias.Add(edit2t);
+                reviewedOldCriterias.Add(edit2);
                 if (!string.IsNullOrEmpty(PropertyReviewed))
                 {
                     PropertyCriteria ok2 = new PropertyCriteria();
@@ -217,8 +214,7 @@ namespace EPiServer.Municipality.Web.Schedulers
                     ok2.Condition = EPiServer.Filters.CompareCondition.LessThan;
                     ok2.Type = PropertyDataType.Date;
                     ok2.Required = true;
-                    PropertyCriteria okOrNull2 = ok2;
-                    reviewedOldCriterias.Add(okOrNull2);
+                    reviewedOldCriterias.Add(ok2);
                 }
                 foreach (LanguageBranch languageBranch in languageBranches)
                 {
@@ -269,7 +265,7 @@ namespace EPiServer.Municipality.Web.Schedulers
             foreach (PageData page in oldPages)
             {
                 message.Append("<li>");
-                message.Append("<a href=\"" + Web.Mail.MailUtil.GeneratePageUrl(page) + "\">");
+                message.Append("<a href=\"" + MailUtil.GeneratePageUrl(page) + "\">");
                 message.Append(page.PageName);
                 message.Append("</a>");
                 message.Append("<br />");

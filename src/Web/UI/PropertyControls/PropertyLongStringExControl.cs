@@ -36,28 +36,27 @@ namespace EPiServer.Municipality.Web.UI.PropertyControls
       PropertyXhtmlString xhtmlString = PropertyData as PropertyXhtmlString;
       if (xhtmlString != null)
       {
-        foreach (IStringFragment strhtml in xhtmlString.StringFragments)
+        foreach (IStringFragment fragment in xhtmlString.StringFragments)
         {
           // Static fragments are matched by type name; only these are rewritten as text. Dynamic
           // fragments render their own controls.
-          if (strhtml.GetType().Name == "StaticFragment")
+          if (fragment.GetType().Name == "StaticFragment")
           {
-            string test = strhtml.InternalFormat;
-            test = AddClassToList( test );
+            string markup = fragment.InternalFormat;
+            markup = AddClassToList( markup );
             // Strips a leading "</p>" and a trailing "<p>" left at the fragment edges, so no
             // unbalanced paragraph tags are emitted.
-            if (test.StartsWith("</p>"))
-              test = test.Substring(4);
-            if (test.EndsWith("<p>"))
-              test = test.Substring(0, test.Length - 3);
+            if (markup.StartsWith("</p>"))
+              markup = markup.Substring(4);
+            if (markup.EndsWith("<p>"))
+              markup = markup.Substring(0, markup.Length - 3);
             Literal newLiteral = new Literal();
-            newLiteral.Text = test;
-            Literal stringFrag = newLiteral;
-            textControl.Controls.Add(stringFrag);
+            newLiteral.Text = markup;
+            textControl.Controls.Add(newLiteral);
           }
           else
           {
-            textControl.Controls.Add(strhtml.GetControl((PageBase)Page));
+            textControl.Controls.Add(fragment.GetControl((PageBase)Page));
           }
         }
         if (textControl is Panel)

@@ -35,8 +35,7 @@ namespace EPiServer.Municipality.Web.UI.WebControls
             get
             {
                 // Kept in ViewState so the setting survives postbacks.
-                object propName = ViewState["PropertyName"];
-                return propName == null ? null : propName as string;
+                return ViewState["PropertyName"] as string;
             }
             set
             {
@@ -116,15 +115,15 @@ namespace EPiServer.Municipality.Web.UI.WebControls
             // Clearing first keeps a repeated call from adding the containers twice.
             this.Controls.Clear();
 
-            PropertyLinkCollection bufferProperty = CurrentPage == null ? null : CurrentPage.Property[PropertyName] as PropertyLinkCollection;
+            PropertyLinkCollection linkProperty = CurrentPage == null ? null : CurrentPage.Property[PropertyName] as PropertyLinkCollection;
             LinkItemCollection items = null;
             LinkTemplateContainer container;
             int i;
 
             // Links from the page property win over LinkItems. An empty collection is treated like
             // a missing one, so the fallback list is used.
-            if (bufferProperty != null && bufferProperty.Links.Count > 0)
-                items = bufferProperty.Links;
+            if (linkProperty != null && linkProperty.Links.Count > 0)
+                items = linkProperty.Links;
             else
                 if (LinkItems != null && LinkItems.Count > 0)
                     items = LinkItems;

@@ -102,16 +102,16 @@ namespace EPiServer.Municipality.Web.UI.WebControls
             {
                 if (HttpContext.Current.Request.QueryString["page"] != null)
                 {
-                    int temp;
-                    int.TryParse(HttpContext.Current.Request.QueryString["page"], out temp);
-                    temp = temp - 1;
+                    int page;
+                    int.TryParse(HttpContext.Current.Request.QueryString["page"], out page);
+                    page = page - 1;
 
-                    if (temp < 0)
-                        temp = 0;
-                    if (temp >= PagedSource.PageCount)
-                        temp = Math.Max(PagedSource.PageCount - 1, 0);
+                    if (page < 0)
+                        page = 0;
+                    if (page >= PagedSource.PageCount)
+                        page = Math.Max(PagedSource.PageCount - 1, 0);
 
-                    return temp;
+                    return page;
                 }
                 else
                     return 0;
@@ -155,8 +155,6 @@ namespace EPiServer.Municipality.Web.UI.WebControls
             }
             else
             {
-                pageContainer = new PageTemplateContainer(null);
-
                 if (_headerTemplate != null)
                 {
                     _headerTemplate.InstantiateIn(pageContainer);

@@ -56,14 +56,14 @@ namespace EPiServer.Municipality
       if (listedTeasers.Count <= 0)
         return;
 
-      PageDataCollection lists = e.Pages;
-      for (int i = 0; i < lists.Count; i++)
+      PageDataCollection pages = e.Pages;
+      for (int i = 0; i < pages.Count; i++)
       {
-        PageData listed = lists[i];
-        if(!listedTeasers.Contains(listed.PageLink))
+        PageData page = pages[i];
+        if(!listedTeasers.Contains(page.PageLink))
           continue;
 
-        lists.RemoveAt(i);
+        pages.RemoveAt(i);
         // Steps back after removal so the item that moved into this index is also checked.
         i--;
       }

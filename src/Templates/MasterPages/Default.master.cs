@@ -84,9 +84,9 @@ namespace EPiServer.Municipality.Templates.MasterPages
         {
           if (page.LanguageID != CurrentPage.LanguageID && LanguageBranch.Load(page.LanguageID).Enabled)
           {
-            string li_RefineLink = UriSupport.AddLanguageSelection(page.LinkURL, page.LanguageID);
-            string li_DisplayName = new CultureInfo(page.LanguageID).NativeName;
-            return string.Format("<li><a href=\"{0}\">{1} {2}</a></li>", li_RefineLink, Translate("/municipality/masterpage/langlinkprefix"), li_DisplayName);
+            string languageLink = UriSupport.AddLanguageSelection(page.LinkURL, page.LanguageID);
+            string languageName = new CultureInfo(page.LanguageID).NativeName;
+            return string.Format("<li><a href=\"{0}\">{1} {2}</a></li>", languageLink, Translate("/municipality/masterpage/langlinkprefix"), languageName);
           }
         }
         return string.Empty;

@@ -46,18 +46,18 @@ namespace EPiServer.Municipality.Web.Schedulers
         {
             get
             {
-                string rootspages = Config.RootPages;
+                string configRootPages = Config.RootPages;
                 PageReferenceCollection pages = new PageReferenceCollection();
 
-                if (!string.IsNullOrEmpty(rootspages))
+                if (!string.IsNullOrEmpty(configRootPages))
                 {
-                    string[] temp = rootspages.Split(',');
-                    if (temp.Length > 0)
+                    string[] ids = configRootPages.Split(',');
+                    if (ids.Length > 0)
                     {
                         // Each entry must be an integer page id; a blank or non-numeric entry,
                         // such as a trailing comma, makes int.Parse throw, and Execute reports the
                         // job as failed.
-                        foreach (string id in temp) pages.Add(new PageReference(int.Parse(id)));
+                        foreach (string id in ids) pages.Add(new PageReference(int.Parse(id)));
                     }
                     return pages;
                 }
